@@ -26,7 +26,7 @@ public static class Patcher
 		}
 		// Parameter types the old overload takes, in order; the newer one must start with the same
 		// eight.
-		string[] prefixTypes = new string[8]
+		string[] prefixTypes = new string[]
 		{
 			"ChatManager/PossessChatID",
 			"System.String",
@@ -50,7 +50,7 @@ public static class Patcher
 				continue;
 			}
 			bool compatiblePrefix = true;
-			for (int i = 0; i < 8; i++)
+			for (int i = 0; i < prefixTypes.Length; i++)
 			{
 				if (method.Parameters[i].ParameterType.FullName != prefixTypes[i])
 				{
@@ -82,7 +82,7 @@ public static class Patcher
 			return;
 		}
 		MethodDefinition legacyMethod = new MethodDefinition("PossessChat", MethodAttributes.Public | MethodAttributes.HideBySig, assembly.MainModule.TypeSystem.Void);
-		for (int i = 0; i < 8; i++)
+		for (int i = 0; i < prefixTypes.Length; i++)
 		{
 			legacyMethod.Parameters.Add(new ParameterDefinition(legacyBase.Parameters[i].Name, ParameterAttributes.None, legacyBase.Parameters[i].ParameterType));
 		}
